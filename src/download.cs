@@ -20,7 +20,7 @@ namespace Instalador
         private string _uri = "https://downloads.example";
         public bool acabou_download;
         public bool erro_download;
-        private string _ftphost = "ftp://downloads.example";
+        private string _ftphost = Environment.GetEnvironmentVariable("INSTALADOR_FTPHOST") ?? "ftp://downloads.example";
         private string _ftpuser = "FTP_USER_PLACEHOLDER";
         private string _ftppass = "FTP_PASSWORD_PLACEHOLDER";
 

@@ -10,9 +10,6 @@ using System.Data;
 using System.Web;
 using System.Net.Http;
 
-using Instalador.Content.Scripts;
-using Instalador.Content.Functions;
-using Instalador.Content.Config;
 using Instalador.Content.Forms;
 
 namespace Instalador {

@@ -692,7 +692,7 @@ namespace Instalador
         public bool Copiarmfe()
         {
             //descompacta nas pastas
-            string arquivo_mfe = Program.form_principal._arquivo_modulo_nfce;
+            string arquivo_mfe = Program.form_principal._arquivo_modulo_mfe;
             string _arquivo_modulo_mfe_tmp = Program.form_principal._dir_tmp + "\\" + arquivo_mfe;
             string pastamfe = Program.form_principal._pastaprincipal.Trim();
             ZipFile bd = new ZipFile(_arquivo_modulo_mfe_tmp);
