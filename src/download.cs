@@ -171,7 +171,7 @@ namespace Instalador
                         }
 
                         Program.form_principal.progbar_download.Value = Convert.ToInt32(p.Progress);
-                        Program.form_principal.label_download_info.Text = "Baixando " + funcoes.convertebytesmegabytes(p.Progress) + "% - (" + string.Format("{0} kb/s", (p.TransferredBytes / 1024d / Program.form_principal.sw.Elapsed.TotalSeconds).ToString("0.00")) + " )";
+                        Program.form_principal.label_download_info.Text = "Baixando " + p.Progress.ToString("0.00") + "% - (" + string.Format("{0} kb/s", (p.TransferredBytes / 1024d / Program.form_principal.sw.Elapsed.TotalSeconds).ToString("0.00")) + " )";
                     };
 
                     try
