@@ -7,6 +7,8 @@ namespace Instalador {
             var tcs = new TaskCompletionSource<object>();
             process.EnableRaisingEvents = true;
             process.Exited += (s, e) => tcs.TrySetResult(null);
+            if (process.HasExited)
+                tcs.TrySetResult(null);
             return tcs.Task;
         }
     }

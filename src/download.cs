@@ -162,16 +162,20 @@ namespace Instalador
 
                     Program.form_principal.sw.Start();
 
+                    // FluentFTP reports the percentage from 0 to 100, and -1 when the size is unknown.
                     Action<FtpProgress> progress = delegate (FtpProgress p)
                     {
-                        if (p.Progress == 1)
+                        Program.form_principal.Invoke(new MethodInvoker(() =>
                         {
-                            Program.form_principal.label_download_info.Text = "Aguarde a conclusão do download...";
-                            return;
-                        }
+                            if (p.Progress >= 100 || p.Progress < 0)
+                            {
+                                Program.form_principal.label_download_info.Text = "Aguarde a conclusão do download...";
+                                return;
+                            }
 
-                        Program.form_principal.progbar_download.Value = Convert.ToInt32(p.Progress);
-                        Program.form_principal.label_download_info.Text = "Baixando " + p.Progress.ToString("0.00") + "% - (" + string.Format("{0} kb/s", (p.TransferredBytes / 1024d / Program.form_principal.sw.Elapsed.TotalSeconds).ToString("0.00")) + " )";
+                            Program.form_principal.progbar_download.Value = Convert.ToInt32(p.Progress);
+                            Program.form_principal.label_download_info.Text = "Baixando " + p.Progress.ToString("0.00") + "% - (" + string.Format("{0} kb/s", (p.TransferredBytes / 1024d / Program.form_principal.sw.Elapsed.TotalSeconds).ToString("0.00")) + " )";
+                        }));
                     };
 
                     try

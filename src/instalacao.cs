@@ -215,13 +215,12 @@ namespace Instalador
                     if (Program.form_principal._geralogatividade)
                         funcoes.gravalog("Linha:" + completeLine, "");
 
-                    // The first empty line ends the whole read, and no later line in the file is
-                    // processed.
+                    // An empty line is skipped, and the read goes on with the next line.
                     if ((completeLine == null) || (string.IsNullOrEmpty(completeLine)))
                     {
-                        break;
+                        continue;
                     }
-                    else if ((completeLine == "") || (completeLine == string.Empty) || (completeLine.Substring(0, 2) == "--") || (completeLine.Substring(0, 2) == "/*-"))
+                    else if ((completeLine == "") || (completeLine == string.Empty) || completeLine.StartsWith("--") || completeLine.StartsWith("/*-"))
                     {
                         continue;
                     }
@@ -272,8 +271,10 @@ namespace Instalador
                     }
                 }
 
-                // This sets the label directly, not through Invoke as the other label updates do.
-                Program.form_principal.label_dados_info.Text = "Definindo validade da demonstração !";
+                Program.form_principal.Invoke((MethodInvoker)(() =>
+                {
+                    Program.form_principal.label_dados_info.Text = "Definindo validade da demonstração !";
+                }));
                 // USE is sent again before the expiry update. The demo expiry date comes from
                 // funcoes.datahoje(1, 30).
                 db.ExecutaNoQuery("USE priratix");
@@ -282,6 +283,8 @@ namespace Instalador
                 db.close();
 
             }
+            else
+                db.close();
             return true;
         }
 
@@ -419,7 +422,8 @@ namespace Instalador
             if (Program.form_principal._geralogatividade)
             {
                 funcoes.gravalog("Serviço existe?" + servicoexiste.ToString(), "");
-                funcoes.gravalog("Serviço [" + nome_servico + "] existe. Status:[" + service.Status.ToString() + "]", "");
+                if (servicoexiste)
+                    funcoes.gravalog("Serviço [" + nome_servico + "] existe. Status:[" + service.Status.ToString() + "]", "");
             }
 
             if (Program.form_principal._geralogatividade)
@@ -509,13 +513,13 @@ namespace Instalador
                     process.StartInfo.CreateNoWindow = true;
                     process.StartInfo.Arguments = cmd;
                     process.Start();
+                    process.WaitForExit();
                 }
 
-                // This spins until the new service appears in the service list. If the name never
-                // gets registered, the loop does not end.
-                do
-                {
-                } while (!funcoes.verificaservicoexiste(out servicoexiste, nomeservico, false));
+                // mysqld has registered the service when it exits; a name that is not in the
+                // service list then means that the registration failed.
+                if (!funcoes.verificaservicoexiste(out servicoexiste, nomeservico, false))
+                    throw new InvalidOperationException("o serviço não foi registrado.");
             }
             catch (Exception e)
             {
@@ -607,6 +611,10 @@ namespace Instalador
                 funcoes.gravalog("Falha na descompactação de arquivo " + arquivo_bd + ":" + e.ToString(), "");
                 return false;
             }
+            finally
+            {
+                bd.Dispose();
+            }
             return true;
         }
 
@@ -635,6 +643,10 @@ namespace Instalador
                 funcoes.gravalog("Falha na descompactação de arquivo " + arquivo_gerenciador_tmp + ":" + e.ToString(), "");
                 return false;
             }
+            finally
+            {
+                gerenciador.Dispose();
+            }
             return true;
         }
 
@@ -661,6 +673,10 @@ namespace Instalador
                 funcoes.gravalog("Falha na descompactação de arquivo " + _arquivo_modulo_nfce_tmp + ":" + e.ToString(), "");
                 return false;
             }
+            finally
+            {
+                bd.Dispose();
+            }
             return true;
         }
 
@@ -685,6 +701,10 @@ namespace Instalador
             {
                 funcoes.gravalog("Falha na descompactação de arquivo " + _arquivo_modulo_sat_tmp + ":" + e.ToString(), "");
                 return false;
+            }
+            finally
+            {
+                bd.Dispose();
             }
             return true;
         }
@@ -712,6 +732,10 @@ namespace Instalador
                 funcoes.gravalog("Falha na descompactação de arquivo " + _arquivo_modulo_mfe_tmp + ":" + e.ToString(), "");
                 return false;
             }
+            finally
+            {
+                bd.Dispose();
+            }
             return true;
         }
 
@@ -738,6 +762,10 @@ namespace Instalador
             {
                 funcoes.gravalog(e.Message.ToString(), "");
                 retorno_erro = true;
+            }
+            finally
+            {
+                zip_file.Dispose();
             }
 
             if (retorno_erro)

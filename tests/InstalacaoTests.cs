@@ -1,6 +1,8 @@
 using System;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -58,6 +60,10 @@ namespace Instalador.Tests
         public void InstalaEIniciaOServico()
         {
             PoeStandIns();
+            // A mysqld that can't register the service fails the step instead of waiting for it.
+            File.WriteAllText("c:/priratix/DataBase/bin/mysqld", "#!/bin/sh\nexit 1\n");
+            Assert.False(inst.instalarservico());
+            PoeStandIns();
             Assert.False(inst.verificaservicoexiste("MYSQLBITFDEMO"));
             Assert.True(inst.instalarservico());
             Assert.True(inst.verificaservicoexiste("MYSQLBITFDEMO"));
@@ -65,6 +71,7 @@ namespace Instalador.Tests
             Assert.False(inst.verificaservicorodando("MYSQLBITFDEMO"));
             Assert.True(inst.iniciaservico("MYSQLBITFDEMO"));
             Assert.True(inst.verificaservicorodando("MYSQLBITFDEMO"));
+            form._geralogatividade = true;
             Assert.False(inst.iniciaservico("MYSQLPRIRATIX"));
         }
 
@@ -102,8 +109,10 @@ namespace Instalador.Tests
             File.WriteAllLines(Junta(form._dir_tmp, "demo.sql"), new[]
             {
                 "-- comentario",
+                "",
                 "CREATE TABLE registro (",
-                " id INT, validadecopiademo DATE);",
+                " id INT, validadecopiademo DATE)",
+                ";",
                 "INSERT INTO registro (id) VALUES (1);",
                 "UPDATE registro SET id = 2;",
                 "",
@@ -111,10 +120,11 @@ namespace Instalador.Tests
             });
 
             Assert.True(inst.CopiaDadosDemo());
-            DataTable registro = Sql("SELECT id, validadecopiademo FROM priratix.registro");
-            Assert.Equal(1, registro.Rows.Count);
+            DataTable registro = Sql("SELECT id, validadecopiademo FROM priratix.registro ORDER BY id");
+            Assert.Equal(2, registro.Rows.Count);
             Assert.Equal(1, registro.Rows[0]["id"]);
-            Assert.Equal(DateTime.Today.AddDays(30), registro.Rows[0]["validadecopiademo"]);
+            Assert.Equal(3, registro.Rows[1]["id"]);
+            Assert.Equal(DateTime.Today.AddDays(30), registro.Rows[1]["validadecopiademo"]);
 
             form._strconexao = "server=localhost;port=1;user id=root;password=;database=priratix";
             Assert.False(inst.CopiaDadosDemo());
@@ -146,6 +156,15 @@ namespace Instalador.Tests
         {
             // On a pool thread: the test thread's form would take the await's continuation.
             Assert.True(Task.Run(() => inst.ExecAsync("/bin/sh", "-c \"sleep 0.2\"")).Result);
+
+            // A command that has already ended ends the wait too.
+            for (int i = 0; i < 20; i++)
+            {
+                Process feito = Process.Start(new ProcessStartInfo("/bin/true") { UseShellExecute = false });
+                while (!feito.HasExited)
+                    Thread.Sleep(5);
+                Assert.True(feito.WaitForExitAsync().Wait(2000), "volta " + i);
+            }
         }
     }
 }
