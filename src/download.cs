@@ -215,7 +215,7 @@ namespace Instalador
                 while (!thread1.IsCompleted && !thread1.IsFaulted && !thread1.IsCanceled)
                 {
                     if (thread1.Exception != null)
-                        MessageBox.Show(thread1.Exception.Message.ToString());
+                        MessageBox.Show(thread1.Exception.Message);
                     System.Threading.Thread.Sleep(2000);
                 }
 
@@ -335,8 +335,8 @@ namespace Instalador
                 }
 
                 Program.form_principal.progbar_download.Value = e.ProgressPercentage;
-                Program.form_principal.label_download_info.Text = "Baixando " + funcoes.convertebytesmegabytes(Convert.ToDouble(e.BytesReceived))
-                    + " de " + funcoes.convertebytesmegabytes((Convert.ToDouble(e.TotalBytesToReceive)), true) + " - " + e.ProgressPercentage.ToString() + "% - (" + string.Format("{0} kb/s", (Convert.ToDouble(e.BytesReceived) / 1024d / Program.form_principal.sw.Elapsed.TotalSeconds).ToString("0.00")) + " )";
+                Program.form_principal.label_download_info.Text = "Baixando " + funcoes.convertebytesmegabytes(e.BytesReceived)
+                    + " de " + funcoes.convertebytesmegabytes(e.TotalBytesToReceive, true) + " - " + e.ProgressPercentage.ToString() + "% - (" + string.Format("{0} kb/s", (e.BytesReceived / 1024d / Program.form_principal.sw.Elapsed.TotalSeconds).ToString("0.00")) + " )";
             }));
         }
 

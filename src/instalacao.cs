@@ -55,7 +55,7 @@ namespace Instalador
                 }
                 catch (Exception e)
                 {
-                    funcoes.gravalog("Falha ao criar atalho Gerenciador:" + e.Message.ToString(), "");
+                    funcoes.gravalog("Falha ao criar atalho Gerenciador:" + e.Message, "");
                     return false;
                 }
             }
@@ -77,7 +77,7 @@ namespace Instalador
                 }
                 catch (Exception e)
                 {
-                    funcoes.gravalog("Falha ao criar atalho NFC-E:" + e.Message.ToString(), "");
+                    funcoes.gravalog("Falha ao criar atalho NFC-E:" + e.Message, "");
                     return false;
                 }
             }
@@ -99,7 +99,7 @@ namespace Instalador
                 }
                 catch (Exception e)
                 {
-                    funcoes.gravalog("Falha ao criar atalho SAT CF-e:" + e.Message.ToString(), "");
+                    funcoes.gravalog("Falha ao criar atalho SAT CF-e:" + e.Message, "");
                     return false;
                 }
             }
@@ -121,7 +121,7 @@ namespace Instalador
                 }
                 catch (Exception e)
                 {
-                    funcoes.gravalog("Falha ao criar atalho MFE CF-e:" + e.Message.ToString(), "");
+                    funcoes.gravalog("Falha ao criar atalho MFE CF-e:" + e.Message, "");
                     return false;
                 }
             }
@@ -130,8 +130,7 @@ namespace Instalador
 
         public bool configuraconexao()
         {
-            Point pontolabelo = Program.form_principal.label_dados.Location;
-            int alturaposvertical = pontolabelo.Y;
+            int alturaposvertical = Program.form_principal.label_dados.Location.Y;
             Program.form_principal.Invoke((MethodInvoker)(() =>
             {
                 Program.form_principal.label_dados.Location = new Point(50, alturaposvertical - 7);
@@ -204,8 +203,6 @@ namespace Instalador
                     Program.form_principal.label_dados_info.Text = "Copiando dados de demonstração...";
                 }));
 
-                FileInfo info = new FileInfo(fileName); 
-                
                 // The dump is read one line at a time. Text is joined into one statement until a
                 // line ends with a semicolon, so a statement spread over several lines runs as a
                 // single command.
@@ -358,12 +355,12 @@ namespace Instalador
             {
                 if (contains)
                 {
-                    if (sc.ServiceName.ToString().Contains(nome_servico))
+                    if (sc.ServiceName.Contains(nome_servico))
                         servicoexiste = true;
                 }
                 else
                 {
-                    if (sc.ServiceName.ToString() == nome_servico)
+                    if (sc.ServiceName == nome_servico)
                         servicoexiste = true;
                 }
             }
@@ -395,7 +392,7 @@ namespace Instalador
                 {
                     if (contains)
                     {
-                        if (sc.ServiceName.ToString().Contains(nome_servico))
+                        if (sc.ServiceName.Contains(nome_servico))
                         {
                             service = sc;
                             servicoexiste = true;
@@ -404,7 +401,7 @@ namespace Instalador
                     }
                     else
                     {
-                        if (sc.ServiceName.ToString() == nome_servico)
+                        if (sc.ServiceName == nome_servico)
                         {
                             service = sc;
                             servicoexiste = true;
@@ -415,7 +412,7 @@ namespace Instalador
             }
             catch (Exception e)
             {
-                funcoes.gravalog("Falha ao localizar serviço:" + e.Message.ToString(), "");
+                funcoes.gravalog("Falha ao localizar serviço:" + e.Message, "");
                 throw;
             }
 
@@ -440,7 +437,7 @@ namespace Instalador
             }
             catch (Exception e)
             {
-                funcoes.gravalog("Falha ao tentar iniciar o serviço:" + e.Message.ToString(), "");
+                funcoes.gravalog("Falha ao tentar iniciar o serviço:" + e.Message, "");
                 return false;
             }
 
@@ -466,12 +463,12 @@ namespace Instalador
             {
                 if (contains)
                 {
-                    if (sc.ServiceName.ToString().Contains(nome_servico))
+                    if (sc.ServiceName.Contains(nome_servico))
                         servicoexiste = true;
                 }
                 else
                 {
-                    if (sc.ServiceName.ToString() == nome_servico)
+                    if (sc.ServiceName == nome_servico)
                         servicoexiste = true;
                 }
 
@@ -523,7 +520,7 @@ namespace Instalador
             }
             catch (Exception e)
             {
-                string mensagem = "Falha ao tentar instalar o serviço:" + nomeservico + "->" + e.Message.ToString();
+                string mensagem = "Falha ao tentar instalar o serviço:" + nomeservico + "->" + e.Message;
                 funcoes.gravalog(mensagem, "");
                 if (Program.form_principal._geralogatividade)
                     MessageBox.Show(mensagem);
@@ -565,7 +562,7 @@ namespace Instalador
                 }
                 catch (Exception e)
                 {
-                    funcoes.gravalog(e.Message.ToString(), "");
+                    funcoes.gravalog(e.Message, "");
                     return false;
                 }
             }
@@ -579,7 +576,7 @@ namespace Instalador
                 }
                 catch (Exception e)
                 {
-                    funcoes.gravalog(e.Message.ToString(), "");
+                    funcoes.gravalog(e.Message, "");
                     return false;
                 }
             }
@@ -760,7 +757,7 @@ namespace Instalador
             }
             catch (Exception e)
             {
-                funcoes.gravalog(e.Message.ToString(), "");
+                funcoes.gravalog(e.Message, "");
                 retorno_erro = true;
             }
             finally
@@ -816,7 +813,7 @@ namespace Instalador
         /// </summary>
         public static void ExtractError(object sender, ZipErrorEventArgs e)
         {
-            MessageBox.Show(e.Exception.Message.ToString());
+            MessageBox.Show(e.Exception.Message);
         }
 
         public void instalardados()
