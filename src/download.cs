@@ -140,7 +140,7 @@ namespace Instalador
                 Program.form_principal.sw = new Stopwatch();
             }));
 
-            Task thread1 = null;
+            Task tarefa_download = null;
 
             int tipoDownload = 2;
 
@@ -201,7 +201,7 @@ namespace Instalador
                     try
                     {
                         webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(this.ProgressChanged);
-                        thread1 = webClient.DownloadFileTaskAsync(uri, file_output);
+                        tarefa_download = webClient.DownloadFileTaskAsync(uri, file_output);
                         webClient.Dispose();
                     }
                     catch (Exception)
@@ -212,14 +212,14 @@ namespace Instalador
                     }
                 }
 
-                while (!thread1.IsCompleted && !thread1.IsFaulted && !thread1.IsCanceled)
+                while (!tarefa_download.IsCompleted && !tarefa_download.IsFaulted && !tarefa_download.IsCanceled)
                 {
-                    if (thread1.Exception != null)
-                        MessageBox.Show(thread1.Exception.Message);
+                    if (tarefa_download.Exception != null)
+                        MessageBox.Show(tarefa_download.Exception.Message);
                     System.Threading.Thread.Sleep(2000);
                 }
 
-                if (thread1.IsFaulted || thread1.IsCanceled)
+                if (tarefa_download.IsFaulted || tarefa_download.IsCanceled)
                 {
                     MessageBox.Show("O download falhou, e foi cancelado. Provavelmente, você está sem conexão com a internet.", "Download", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;

@@ -568,11 +568,11 @@ namespace Instalador
             }
 
             //cria pasta bd
-            if (!Directory.Exists(Program.form_principal._pastaprincipal.Trim() + "\\" + Program.form_principal._subpstasgbd))
+            if (!Directory.Exists(Program.form_principal._pastaprincipal.Trim() + "\\" + Program.form_principal._subpastasgbd))
             {
                 try
                 {
-                    Directory.CreateDirectory(Program.form_principal._pastaprincipal.Trim() + "\\" + Program.form_principal._subpstasgbd);
+                    Directory.CreateDirectory(Program.form_principal._pastaprincipal.Trim() + "\\" + Program.form_principal._subpastasgbd);
                 }
                 catch (Exception e)
                 {
@@ -588,7 +588,7 @@ namespace Instalador
             //descompacta nas pastas
             string nomebd = (OSInfo.BitsOperatingSystem == 64 ? Program.form_principal._arquivo_database_64bits : Program.form_principal._arquivo_database_32bits);
             string arquivo_bd = Program.form_principal._dir_tmp + "\\" + nomebd;
-            string pastabd = Program.form_principal._pastaprincipal.Trim() + "\\" + Program.form_principal._subpstasgbd;
+            string pastabd = Program.form_principal._pastaprincipal.Trim() + "\\" + Program.form_principal._subpastasgbd;
             ZipFile bd = new ZipFile(arquivo_bd);
             bd.ExtractProgress += ExtractProgress;
             bd.ZipError += ExtractError;
@@ -651,11 +651,11 @@ namespace Instalador
         {
             //descompacta nas pastas
             string arquivo_nfce = Program.form_principal._arquivo_modulo_nfce;
-            string _arquivo_modulo_nfce_tmp = Program.form_principal._dir_tmp + "\\" + arquivo_nfce;
+            string arquivo_nfce_tmp = Program.form_principal._dir_tmp + "\\" + arquivo_nfce;
             string pastanfce = Program.form_principal._pastaprincipal.Trim();
-            ZipFile bd = new ZipFile(_arquivo_modulo_nfce_tmp);
-            bd.ExtractProgress += ExtractProgress;
-            bd.ZipError += ExtractError;
+            ZipFile nfce = new ZipFile(arquivo_nfce_tmp);
+            nfce.ExtractProgress += ExtractProgress;
+            nfce.ZipError += ExtractError;
             try
             {
                 Program.form_principal.Invoke((MethodInvoker)(() =>
@@ -663,16 +663,16 @@ namespace Instalador
                     Program.form_principal.label_servico_info.Visible = true;
                 }));
 
-                bd.ExtractAll(pastanfce, ExtractExistingFileAction.OverwriteSilently);
+                nfce.ExtractAll(pastanfce, ExtractExistingFileAction.OverwriteSilently);
             }
             catch (Exception e)
             {
-                funcoes.gravalog("Falha na descompactação de arquivo " + _arquivo_modulo_nfce_tmp + ":" + e.ToString(), "");
+                funcoes.gravalog("Falha na descompactação de arquivo " + arquivo_nfce_tmp + ":" + e.ToString(), "");
                 return false;
             }
             finally
             {
-                bd.Dispose();
+                nfce.Dispose();
             }
             return true;
         }
@@ -680,11 +680,11 @@ namespace Instalador
         public bool Copiarsat()
         {
             string arquivo_sat = Program.form_principal._arquivo_modulo_sat;
-            string _arquivo_modulo_sat_tmp = Program.form_principal._dir_tmp + "\\" + arquivo_sat;
+            string arquivo_sat_tmp = Program.form_principal._dir_tmp + "\\" + arquivo_sat;
             string pastasat = Program.form_principal._pastaprincipal.Trim();
-            ZipFile bd = new ZipFile(_arquivo_modulo_sat_tmp);
-            bd.ExtractProgress += ExtractProgress;
-            bd.ZipError += ExtractError;
+            ZipFile sat = new ZipFile(arquivo_sat_tmp);
+            sat.ExtractProgress += ExtractProgress;
+            sat.ZipError += ExtractError;
             try
             {
                 Program.form_principal.Invoke((MethodInvoker)(() =>
@@ -692,16 +692,16 @@ namespace Instalador
                     Program.form_principal.label_servico_info.Visible = true;
                 }));
 
-                bd.ExtractAll(pastasat, ExtractExistingFileAction.OverwriteSilently);
+                sat.ExtractAll(pastasat, ExtractExistingFileAction.OverwriteSilently);
             }
             catch (Exception e)
             {
-                funcoes.gravalog("Falha na descompactação de arquivo " + _arquivo_modulo_sat_tmp + ":" + e.ToString(), "");
+                funcoes.gravalog("Falha na descompactação de arquivo " + arquivo_sat_tmp + ":" + e.ToString(), "");
                 return false;
             }
             finally
             {
-                bd.Dispose();
+                sat.Dispose();
             }
             return true;
         }
@@ -710,11 +710,11 @@ namespace Instalador
         {
             //descompacta nas pastas
             string arquivo_mfe = Program.form_principal._arquivo_modulo_mfe;
-            string _arquivo_modulo_mfe_tmp = Program.form_principal._dir_tmp + "\\" + arquivo_mfe;
+            string arquivo_mfe_tmp = Program.form_principal._dir_tmp + "\\" + arquivo_mfe;
             string pastamfe = Program.form_principal._pastaprincipal.Trim();
-            ZipFile bd = new ZipFile(_arquivo_modulo_mfe_tmp);
-            bd.ExtractProgress += ExtractProgress;
-            bd.ZipError += ExtractError;
+            ZipFile mfe = new ZipFile(arquivo_mfe_tmp);
+            mfe.ExtractProgress += ExtractProgress;
+            mfe.ZipError += ExtractError;
             try
             {
                 Program.form_principal.Invoke((MethodInvoker)(() =>
@@ -722,16 +722,16 @@ namespace Instalador
                     Program.form_principal.label_servico_info.Visible = true;
                 }));
 
-                bd.ExtractAll(pastamfe, ExtractExistingFileAction.OverwriteSilently);
+                mfe.ExtractAll(pastamfe, ExtractExistingFileAction.OverwriteSilently);
             }
             catch (Exception e)
             {
-                funcoes.gravalog("Falha na descompactação de arquivo " + _arquivo_modulo_mfe_tmp + ":" + e.ToString(), "");
+                funcoes.gravalog("Falha na descompactação de arquivo " + arquivo_mfe_tmp + ":" + e.ToString(), "");
                 return false;
             }
             finally
             {
-                bd.Dispose();
+                mfe.Dispose();
             }
             return true;
         }

@@ -20,7 +20,7 @@ namespace Instalador.Content.Forms
         public string _codsofthouse = "1";
         public string _idterminal = Environment.MachineName;
         public string _pastaprincipal = "c:\\priratix";
-        public string _subpstasgbd = "DataBase";
+        public string _subpastasgbd = "DataBase";
         public string _dir_tmp = Path.GetTempPath();
         public Stopwatch sw = new Stopwatch();
 
